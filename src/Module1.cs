@@ -196,6 +196,16 @@ public partial class CArguments : IEnumerable
 			m_index = -1;
 		}
 
+		public virtual unsafe bool MoveNext()
+		{
+			var next = Module1.GetArgumentsItem(m_pxa, m_pxs, m_index + 1);
+			GC.KeepAlive(this);
+			if (next == null) return false;
+
+			++m_index;
+			return true;
+		}
+
 		public virtual void Reset()
 		{
 			m_index = -1;
@@ -282,6 +292,14 @@ public partial class CTab : IEnumerable
 			((IEnumerator)(this)).Reset();
 		}
 
+		public virtual unsafe bool MoveNext()
+		{
+			if (m_TabIndex + 1 >= new CTab(m_pxa, m_PaneIndex).length) return false;
+
+			++m_TabIndex;
+			return true;
+		}
+
 		public virtual void Reset()
 		{
 			m_TabIndex = -1;
@@ -321,6 +339,17 @@ public partial class CTab : IEnumerable
 	{
 		// @"このコレクションの列挙子を返します。"
 		return new CTabEnum(m_pxa, m_PaneIndex);
+	}
+
+	unsafe public int length
+	{
+		get
+		{
+			int paneindex = m_PaneIndex;
+			var result = (int)m_pxa->Function(m_pxa, PPXCMDID.TABCOUNT, &paneindex);
+			GC.KeepAlive(this);
+			return result;
+		}
 	}
 
 	public int Count { get { return this.length; } }
@@ -387,6 +416,14 @@ public partial class CPane : IEnumerable
 			((IEnumerator)(this)).Reset();
 		}
 
+		public virtual unsafe bool MoveNext()
+		{
+			if (m_PaneIndex + 1 >= new CPane(m_pxa, m_PaneIndex).length) return false;
+
+			++m_PaneIndex;
+			return true;
+		}
+
 		public virtual void Reset()
 		{
 			m_PaneIndex = -1;
@@ -417,6 +454,16 @@ public partial class CPane : IEnumerable
 	{
 		// @"このコレクションの列挙子を返します。"
 		return new CPaneEnum(m_pxa);
+	}
+
+	unsafe public int length
+	{
+		get
+		{
+			var result = (int)m_pxa->Function(m_pxa, PPXCMDID.PANECOUNT, null);
+			GC.KeepAlive(this);
+			return result;
+		}
 	}
 
 	public int Count { get { return this.length; } }
@@ -515,6 +562,16 @@ public partial class CEntry : IEnumerable
 			((IEnumerator)(this)).Reset();
 		}
 
+		public virtual unsafe bool MoveNext()
+		{
+			int* param = stackalloc int[2];
+			param[0] = m_mode;
+			param[1] = m_index;
+			m_index = (int)m_pxa->Function(m_pxa, PPXCMDID.NEXTENTRY, param);
+			GC.KeepAlive(this);
+			return m_index != -1;
+		}
+
 		public virtual void Reset()
 		{
 			m_index = -1;
@@ -532,6 +589,12 @@ public partial class CEntry : IEnumerable
 				return new CEntry(m_pxa, ei);
 			}
 		}
+	}
+
+	unsafe public CEntry(tagPPXAPPINFOW* pxa, int index)
+	{
+		m_pxa = pxa;
+		m_index = index;
 	}
 
 	public virtual unsafe IEnumerator GetEnumerator()
@@ -562,7 +625,23 @@ public partial class CEntry : IEnumerable
 		}
 	}
 
+	unsafe public int length
+	{
+		get
+		{
+			var result = (int)m_pxa->Function(m_pxa, PPXCMDID.ENTRYCOUNT, null);
+			GC.KeepAlive(this);
+			return result;
+		}
+	}
+
 	public int Count { get { return this.length; } }
+
+	public int index
+	{
+		get { return m_index; }
+		set { m_index = value; }
+	}
 
 	public int Index
 	{
@@ -592,6 +671,7 @@ public partial class CEntry : IEnumerable
 
 	public void moveNext()
 	{
+		++m_index;
 	}
 }
 
@@ -873,9 +953,27 @@ public partial class ppxobjects
 		set { return; }
 	}
 
+	unsafe public int Execute(string str)
+	{
+		var result = (int)Module1.SendString(m_pxa, PPXCMDID.EXECUTE, str);
+		GC.KeepAlive(this);
+		return result;
+	}
+
 	public int execute(string str)
 	{
 		return this.Execute(str);
+	}
+
+	unsafe public string Extract(string str)
+	{
+		char* buffer = stackalloc char[tagPPXMCOMMAND.CMDLINESIZE];
+		var length = Math.Min(str.Length, tagPPXMCOMMAND.CMDLINESIZE - 1);
+		str.AsSpan(0, length).CopyTo(new Span<char>(buffer, length));
+		buffer[length] = '\0';
+		m_extract_result = (uint)m_pxa->Function(m_pxa, PPXCMDID.EXTRACT, buffer);
+		GC.KeepAlive(this);
+		return new string(buffer);
 	}
 
 	public int Extract()
