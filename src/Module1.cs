@@ -968,9 +968,7 @@ public partial class ppxobjects
 	unsafe public string Extract(string str)
 	{
 		char* buffer = stackalloc char[tagPPXMCOMMAND.CMDLINESIZE];
-		var length = Math.Min(str.Length, tagPPXMCOMMAND.CMDLINESIZE - 1);
-		str.AsSpan(0, length).CopyTo(new Span<char>(buffer, length));
-		buffer[length] = '\0';
+		Module1.CopyToBuffer(str, buffer);
 		m_extract_result = (uint)m_pxa->Function(m_pxa, PPXCMDID.EXTRACT, buffer);
 		GC.KeepAlive(this);
 		return new string(buffer);

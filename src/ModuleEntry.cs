@@ -13,10 +13,7 @@ public static class Module1
 	unsafe public static int ModuleEntry(tagPPXAPPINFOW* ppxa, tagPPXMODULEPARAM pxs)
 	{
 		var fullpath = Path.GetFullPath(new string(pxs.command->param));
-		var reserved = new Span<char>(pxs.command->reserved, tagPPXMCOMMAND.CMDLINESIZE);
-		var length = Math.Min(fullpath.Length, tagPPXMCOMMAND.CMDLINESIZE - 1);
-		fullpath.AsSpan(0, length).CopyTo(reserved);
-		reserved[length] = '\0';
+		CopyToBuffer(fullpath, pxs.command->reserved);
 
 		var values = new CValues();
 		var code = PPXMRESULT.DONE;
@@ -89,6 +86,14 @@ public static class Module1
 	unsafe public static void ShowMessage(tagPPXAPPINFOW* ppxa, string text)
 	{
 		SendString(ppxa, PPXCMDID.MESSAGE, text);
+	}
+
+	// Writes text into a buffer of CMDLINESIZE chars, cut short where it doesn't fit, '\0'-ended.
+	unsafe internal static void CopyToBuffer(string text, char* buffer)
+	{
+		var length = Math.Min(text.Length, tagPPXMCOMMAND.CMDLINESIZE - 1);
+		text.AsSpan(0, length).CopyTo(new Span<char>(buffer, length));
+		buffer[length] = '\0';
 	}
 
 	// Hands text to the host for one request; the copy lives until the context is disposed.

@@ -157,15 +157,9 @@ public class Host
 		int code = 0;
 		for (int i = 0; i < text.Length; i++)
 		{
-			if (text[i] == '%' && i + 1 < text.Length && text[i + 1] == '1')
+			if (text[i] == '%' && i + 1 < text.Length && (text[i + 1] == '1' || text[i + 1] == '%'))
 			{
-				expanded.Append(m_panes[0][0]);
-				i++;
-			}
-			else if (text[i] == '%' && i + 1 < text.Length && text[i + 1] == '%')
-			{
-				expanded.Append('%');
-				i++;
+				expanded.Append(text[++i] == '1' ? m_panes[0][0] : "%");
 			}
 			else
 			{
