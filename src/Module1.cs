@@ -499,9 +499,8 @@ public partial class CPane : IEnumerable
 	{
 		get {
 			var result = new CTab(m_pxa, m_PaneIndex);
-			// Copies this pane's index into the tab index, so the returned tab starts at the same
-			// number as the pane.
-			result.index = index;
+			// -1 means every tab of the pane.
+			result.index = -1;
 			return result;
 		}
 	}

@@ -121,9 +121,9 @@ public class MacroTests : IDisposable
 		var first = MakeDirectory("first");
 		var second = MakeDirectory("second");
 		var (_, lines) = Run(["-pane", first + "," + second, "-pane", second], WriteMacro(
-			"var panes = PPx.Pane; PPx.Echo(panes.Count, panes.Item(1).Tab.Count, PPx.Pane.Tab.Count);" +
+			"var panes = PPx.Pane; PPx.Echo(panes.Count, panes.Item(1).Tab.Count, PPx.Pane.Tab.Count, panes.Item(1).Tab.index);" +
 			"for (const p of panes) for (const t of p.Tab) PPx.Echo(p.index, t.index);"));
-		Assert.Equal(["2 1 2", "0 0", "0 1", "1 0"], lines);
+		Assert.Equal(["2 1 2 -1", "0 0", "0 1", "1 0"], lines);
 	}
 
 	[Fact]
