@@ -24,18 +24,18 @@ namespace msclr.interop
 
 		private unsafe void ReleaseOnDispose()
 		{
-			Module1.ry((void*)_ptr);
+			Module1.FreeBlock((void*)_ptr);
 			GC.KeepAlive(this);
 		}
 
 		private unsafe void ReleaseOnFinalize()
 		{
-			Module1.ry((void*)_ptr);
+			Module1.FreeBlock((void*)_ptr);
 			GC.KeepAlive(this);
 		}
 
 		/// <summary>
-		/// On both paths the same native block is handed to ry; KeepAlive prevents the finalizer
+		/// On both paths the same native block is handed to FreeBlock; KeepAlive prevents the finalizer
 		/// from running while that call is still using _ptr.
 		/// </summary>
 		[HandleProcessCorruptedStateExceptions]
@@ -43,7 +43,7 @@ namespace msclr.interop
 		{
 			if (disposing)
 			{
-				Module1.ry((void*)_ptr);
+				Module1.FreeBlock((void*)_ptr);
 				GC.KeepAlive(this);
 				return;
 			}

@@ -44,7 +44,7 @@ public static class Module1
 		return code;
 	}
 
-	unsafe public static void ry(void* block)
+	unsafe public static void FreeBlock(void* block)
 	{
 		Marshal.FreeHGlobal((IntPtr)block);
 	}
