@@ -884,10 +884,8 @@ public partial class ppxobjects
 	{
 		get
 		{
-			// Dereferences the first eight bytes of the module parameter block as an address and
-			// reads the macro's full path sixteen bytes past it; changing the offset or the
-			// pointer width reads unrelated memory.
-			var result = Module1.pt(*(long*)m_pxs + 16L); // マクロファイル名(フルパス)は予約格納領域 s.hdr.reserved の先頭から
+			// The entry writes the macro's full path at the start of the command's reserved area.
+			var result = new string(m_pxs->command->reserved); // マクロファイル名(フルパス)は予約格納領域 s.hdr.reserved の先頭から
 			GC.KeepAlive(this);
 			return result;
 		}
@@ -897,7 +895,7 @@ public partial class ppxobjects
 	{
 		get
 		{
-			var result = Module1.pt(*(long*)m_pxs + 16L); // マクロファイル名(フルパス)は予約格納領域 s.hdr.reserved の先頭から
+			var result = new string(m_pxs->command->reserved); // マクロファイル名(フルパス)は予約格納領域 s.hdr.reserved の先頭から
 			GC.KeepAlive(this);
 			return result;
 		}

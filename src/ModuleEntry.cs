@@ -49,11 +49,6 @@ public static class Module1
 		Marshal.FreeHGlobal((IntPtr)block);
 	}
 
-	public static string pt(long address)
-	{
-		return Marshal.PtrToStringUni((IntPtr)address);
-	}
-
 	public static void Sleep(uint ms)
 	{
 		Thread.Sleep(ms == uint.MaxValue ? Timeout.Infinite : (int)Math.Min(ms, int.MaxValue));
