@@ -24,13 +24,13 @@ namespace msclr.interop
 
 		private unsafe void ReleaseOnDispose()
 		{
-			Module1.FreeBlock((void*)_ptr);
+			Module1.FreeBlock(_ptr);
 			GC.KeepAlive(this);
 		}
 
 		private unsafe void ReleaseOnFinalize()
 		{
-			Module1.FreeBlock((void*)_ptr);
+			Module1.FreeBlock(_ptr);
 			GC.KeepAlive(this);
 		}
 
@@ -43,7 +43,7 @@ namespace msclr.interop
 		{
 			if (disposing)
 			{
-				Module1.FreeBlock((void*)_ptr);
+				Module1.FreeBlock(_ptr);
 				GC.KeepAlive(this);
 				return;
 			}
@@ -65,9 +65,8 @@ namespace msclr.interop
 		{
 			// The unmanaged copy belongs to this object and is freed only in Dispose, so the
 			// pointer written to the caller is valid only until then.
-			var ptr = Marshal.StringToHGlobalUni(_from_object);
-			_ip = ptr;
-			*(long*)_to_object = (long)_ip.ToPointer();
+			_ip = Marshal.StringToHGlobalUni(_from_object);
+			*_to_object = (char*)_ip;
 		}
 
 		private void ReleaseOnDispose()
@@ -164,14 +163,14 @@ namespace std
 			// A null destination makes the copy a no-op; the source is not checked here.
 			if (destination != null)
 			{
-				Module1.__ExceptionPtrCopy((void*)destination, (void*)source);
+				Module1.__ExceptionPtrCopy(destination, source);
 			}
 		}
 
 		[SpecialName]
 		public static unsafe void Destroy(exception_ptr* pointer)
 		{
-			Module1.__ExceptionPtrDestroy((void*)pointer);
+			Module1.__ExceptionPtrDestroy(pointer);
 		}
 	}
 }
@@ -289,7 +288,7 @@ public partial class CTab : IEnumerable
 			m_pxa = pxa;
 			m_PaneIndex = paneindex;
 
-			((IEnumerator)(this)).Reset();
+			Reset();
 		}
 
 		public virtual unsafe bool MoveNext()
@@ -413,7 +412,7 @@ public partial class CPane : IEnumerable
 		{
 			m_pxa = pxa;
 
-			((IEnumerator)(this)).Reset();
+			Reset();
 		}
 
 		public virtual unsafe bool MoveNext()
@@ -558,7 +557,7 @@ public partial class CEntry : IEnumerable
 			m_pxa = pxa;
 			m_mode = mode;
 
-			((IEnumerator)(this)).Reset();
+			Reset();
 		}
 
 		public virtual unsafe bool MoveNext()
@@ -973,7 +972,7 @@ public partial class ppxobjects
 
 	public int Extract()
 	{
-		return (int)(m_extract_result);
+		return (int)m_extract_result;
 	}
 
 	public string extract(string str)
