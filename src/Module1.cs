@@ -309,12 +309,11 @@ public partial class CTab : IEnumerable
 			get
 			{
 				// @"現在の要素をオブジェクトとして返します。"
-				int ti = m_TabIndex;
 				// Before the first move the tab index is -1, so Current yields null rather than a
 				// tab object.
-				if (ti < 0) return null;
+				if (m_TabIndex < 0) return null;
 
-				return new CTab(m_pxa, m_PaneIndex, ti);
+				return new CTab(m_pxa, m_PaneIndex, m_TabIndex);
 			}
 		}
 	}
@@ -433,12 +432,11 @@ public partial class CPane : IEnumerable
 			get
 			{
 				// @"現在の要素をオブジェクトとして返します。"
-				var pi = m_PaneIndex;
 				// A pane index below zero means no pane is selected yet, so null is returned
 				// instead of a pane object.
-				if (pi < 0) return null;
+				if (m_PaneIndex < 0) return null;
 
-				return new CPane(m_pxa, pi);
+				return new CPane(m_pxa, m_PaneIndex);
 			}
 		}
 	}
@@ -580,11 +578,10 @@ public partial class CEntry : IEnumerable
 			get
 			{
 				// @"現在の要素をオブジェクトとして返します。"
-				var ei = m_index;
 				// -1 is the empty case, for example when nothing is marked, and yields null.
-				if (ei == -1) return null;	// マークが無い場合
+				if (m_index == -1) return null;	// マークが無い場合
 
-				return new CEntry(m_pxa, ei);
+				return new CEntry(m_pxa, m_index);
 			}
 		}
 	}
@@ -687,7 +684,7 @@ public class CValues
 	{
 		// Until the setter has run once, the getter returns an empty string rather than null, so a
 		// script that never sets a result hands back an empty value.
-		get { return (UseResult == true) ? resultvalue : ""; }
+		get { return UseResult ? resultvalue : ""; }
 		set { this.UseResult = true; resultvalue = value; }
 	}
 }
@@ -931,8 +928,7 @@ public partial class ppxobjects
 
 			// Every value is stored as its ToString form; a number 3 becomes "3" and the original
 			// type is lost.
-			var str = value.ToString();
-			this.m_value.resultvalue = str;
+			this.m_value.resultvalue = value.ToString();
 			this.m_value.UseResult = true;
 		}
 	}
