@@ -745,30 +745,30 @@ public partial class ppxobjects
 	{
 		var result = new StringBuilder();
 		{
-			bool flag = false;
-			int num = 0;
+			bool separate = false;
+			int i = 0;
 			// The do/while is guarded so an empty argument array shows an empty message instead of
 			// reading args[0].
-			if (num < args.Length)
+			if (i < args.Length)
 			{
 				do
 				{
-					var obj = args[num];
+					var obj = args[i];
 					if (obj != null)
 					{
-						if (flag)
+						if (separate)
 						{
 							result.Append(" ");
 						}
 						else
 						{
-							flag = true;
+							separate = true;
 						}
 						result.Append(obj);
 					}
-					num = num + 1;
+					i++;
 				}
-				while (num < args.Length);
+				while (i < args.Length);
 			}
 		}
 
@@ -793,16 +793,16 @@ public partial class ppxobjects
 
 	unsafe public void Echo(string str)
 	{
-		string str2;
+		string text;
 		if (str != null)
 		{
-			str2 = str;
+			text = str;
 		}
 		else
 		{
-			str2 = "";
+			text = "";
 		}
-		Module1.ShowMessage(m_pxa, str2);
+		Module1.ShowMessage(m_pxa, text);
 		GC.KeepAlive(this);
 	}
 
