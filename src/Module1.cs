@@ -1,14 +1,9 @@
-using Microsoft.ClearScript;
-using Microsoft.ClearScript.V8;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using System.Runtime.ConstrainedExecution;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
-using System.Runtime.Versioning;
-using System.Security;
 using System.Text;
 
 namespace msclr.interop
